@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using WillowMedia.Common.Collections;
 using WillowMedia.Common.IO;
 
 namespace Jallelix.Common.Pdf;
@@ -101,7 +102,7 @@ public class PdfMetadataHelper
     {
         using var reader = new PdfReader(source.FullName);
         {
-            return reader.Info;
+            return new Dictionary<string, string>(reader.Info);
         }
     }
 }
