@@ -10,20 +10,17 @@ namespace WillowMedia.Common.Mimetypes;
 /// </summary>
 public class FileType
 {
-    public FileType(string mimetype, byte[] signature)
+    public FileType(byte[] signature)
     {
-        this.Mimetype = mimetype;
         this.Signature = signature;
     }
-
-    public string Mimetype { get; }
 
     public byte[] Signature { get; }
 }
 
 public static class Application
 {
-    public static readonly FileType PDF = new("application/pdf", "%PDF-"u8.ToArray());
+    public static readonly FileType PDF = new("%PDF-"u8.ToArray());
 }
 
 public static class MimetypeSettingsHelper
