@@ -87,7 +87,15 @@ public class PdfMetadataHelper
                 sourceDocument.NewPage();
 
                 PdfImportedPage importedPage = writer.GetImportedPage(reader, i);
-                cb.AddTemplate(importedPage, 0, 0);
+                // The writer turns a rotated page's content by its rotation, and the imported page is
+                // moved to the origin, so the page is turned back and moved to where the source had it.
+                switch (reader.GetPageRotation(i))
+                {
+                    case 90: cb.AddTemplate(importedPage, 0, -1, 1, 0, sourceRect.Left, sourceRect.Height); break;
+                    case 180: cb.AddTemplate(importedPage, -1, 0, 0, -1, sourceRect.Width, sourceRect.Height); break;
+                    case 270: cb.AddTemplate(importedPage, 0, 1, -1, 0, sourceRect.Width, sourceRect.Bottom); break;
+                    default: cb.AddTemplate(importedPage, sourceRect.Left, sourceRect.Bottom); break;
+                }
             }
 
             // Closing the document finishes writing the temporary file before it is returned.

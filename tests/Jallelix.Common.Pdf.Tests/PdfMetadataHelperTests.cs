@@ -3,6 +3,8 @@ using iTextSharp.text.pdf;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Numerics;
 using System.Text;
 using WillowMedia.Common.IO;
 using Xunit;
@@ -11,7 +13,8 @@ namespace Jallelix.Common.Pdf.Tests;
 
 public class PdfMetadataHelperTests
 {
-    private static readonly Rectangle[] PageSizes = { PageSize.A4, PageSize.A5, PageSize.Letter.Rotate() };
+    private static readonly Rectangle Offset = new(100, 50, 520, 645);
+    private static readonly Rectangle[] PageSizes = { PageSize.A4, PageSize.A5, PageSize.Letter.Rotate(), Offset, Offset.Rotate(), Offset.Rotate().Rotate(), Offset.Rotate().Rotate().Rotate() };
 
     internal static FileInfo CreatePdf(string ownerPassword = null)
     {
@@ -38,6 +41,23 @@ public class PdfMetadataHelperTests
         return file;
     }
 
+    // The page's cm operators composed: where the page puts the imported page.
+    private static Matrix3x2 PageTransform(PdfReader reader, int page)
+    {
+        var parser = new PdfContentParser(new PrTokeniser(reader.GetPageContent(page)));
+        var operands = new List<PdfObject>();
+        var transform = Matrix3x2.Identity;
+        while (parser.Parse(operands).Count > 0)
+        {
+            if (operands[^1].ToString() == "cm")
+            {
+                float[] m = operands.Take(6).Select(o => ((PdfNumber)o).FloatValue).ToArray();
+                transform = new Matrix3x2(m[0], m[1], m[2], m[3], m[4], m[5]) * transform;
+            }
+        }
+        return transform;
+    }
+
     [Fact]
     public void AppendMetadataToPdf_CopiesPagesAndKeepsAndAddsEntries()
     {
@@ -52,6 +72,9 @@ public class PdfMetadataHelperTests
         {
             // Rectangle.ToString() holds the width, the height and the rotation.
             Assert.Equal(sourceReader.GetPageSizeWithRotation(i).ToString(), reader.GetPageSizeWithRotation(i).ToString());
+            // The imported page is moved to the origin; whatever the rotation, the page moves it back unturned.
+            Rectangle box = sourceReader.GetPageSize(i);
+            Assert.Equal(Matrix3x2.CreateTranslation(box.Left, box.Bottom), PageTransform(reader, i));
         }
         Assert.Equal("Original", reader.Info["Title"]);
         Assert.Equal("New", reader.Info["Subject"]);
