@@ -50,7 +50,7 @@ public class PdfMetadataHelper
         using (FileStream resultFileStream = System.IO.File.OpenWrite(tempFileInfo.FullName))
         using (PdfReader reader = ownerPasswordBytes != null ? new PdfReader(sourceFileStream, ownerPasswordBytes) : new PdfReader(sourceFileStream))
         {
-            iTextSharp.text.Document sourceDocument = null;
+            iTextSharp.text.Document resultDocument = null;
             PdfWriter writer = null;
             PdfContentByte cb = null;
 
@@ -62,15 +62,15 @@ public class PdfMetadataHelper
                 if (i == 1) // only for the first page
                 {
                     // initialize the variables at the firstpage
-                    sourceDocument = new(sourceRect);
-                    writer = PdfWriter.GetInstance(sourceDocument, resultFileStream);
-                    sourceDocument.Open();
+                    resultDocument = new(sourceRect);
+                    writer = PdfWriter.GetInstance(resultDocument, resultFileStream);
+                    resultDocument.Open();
                     cb = writer.DirectContent;
 
                     // Add existing metadata
                     foreach (var item in reader.Info)
                     {
-                        sourceDocument.AddHeader(item.Key, item.Value);
+                        resultDocument.AddHeader(item.Key, item.Value);
                     }
 
                     // Add new Metadata
@@ -78,13 +78,13 @@ public class PdfMetadataHelper
                                          where m.Value != null
                                          select m)
                     {
-                        sourceDocument.AddHeader(item.Key, item.Value);
+                        resultDocument.AddHeader(item.Key, item.Value);
                     }
                 }
                 // Each page keeps its own size and rotation, because the page size is set before
                 // every NewPage call.
-                sourceDocument.SetPageSize(sourceRect);
-                sourceDocument.NewPage();
+                resultDocument.SetPageSize(sourceRect);
+                resultDocument.NewPage();
 
                 PdfImportedPage importedPage = writer.GetImportedPage(reader, i);
                 // The writer turns a rotated page's content by its rotation, and the imported page is
@@ -99,7 +99,7 @@ public class PdfMetadataHelper
             }
 
             // Closing the document finishes writing the temporary file before it is returned.
-            sourceDocument.Close();
+            resultDocument.Close();
         }
 
         return tempFileInfo;
