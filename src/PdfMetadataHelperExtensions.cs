@@ -56,8 +56,7 @@ public static class PdfMetadataHelperExtensions
         {
             return null;
         }
-        var mth = new MimetypeDetectionHelper(MimetypeSettingsHelper.Create());
-        return mth.FindMimetype(file);
+        return new MimetypeDetectionHelper(MimetypeSettingsHelper.Create()).FindMimetype(file);
     }
 
 	public static bool IsPdf(this FileInfo file)
