@@ -108,7 +108,7 @@ public class PdfMetadataHelper
 
     public virtual Dictionary<string, string> GetMetaData(FileInfo source)
     {
-        using var reader = new PdfReader(source.FullName);
+        using (var reader = new PdfReader(source.FullName))
         {
             return new Dictionary<string, string>(reader.Info);
         }
